@@ -1,0 +1,8 @@
+namespace NetSerial.Models
+{
+    public class CarSystem
+    {
+        public int Id { get; set; }
+        public string Name { get; set; }
+    }
+}
