@@ -1,7 +1,6 @@
 using Com0Com.CSharp;
 using System;
 using System.IO;
-using System.Linq;
 using Xunit;
 
 namespace NetSerial.Tests
