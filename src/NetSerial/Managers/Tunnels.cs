@@ -205,8 +205,16 @@ namespace NetSerial.Managers
                             break;
                         }
                     }
-                    // If no COM name is free, the thread ends and no tunnel is added.
-                    if (name1 == "") return;// something went wrong
+                    // If no COM name is free, the spinner is hidden, the thread ends and no tunnel
+                    // is added.
+                    if (name1 == "")
+                    {
+                        Application.Current.Dispatcher.BeginInvoke(new Action(() =>
+                        {
+                            spinner = Visibility.Hidden;
+                        }), DispatcherPriority.Send);
+                        return;// something went wrong
+                    }
 
                     for (int i = 1; i < 100; i++)
                     {
@@ -216,7 +224,14 @@ namespace NetSerial.Managers
                             break;
                         }
                     }
-                    if (name2 == "") return; // something went wrong
+                    if (name2 == "")
+                    {
+                        Application.Current.Dispatcher.BeginInvoke(new Action(() =>
+                        {
+                            spinner = Visibility.Hidden;
+                        }), DispatcherPriority.Send);
+                        return; // something went wrong
+                    }
 
                     // The new pair is looked up again by number to read the port names com0com
                     // actually gave it.
@@ -236,8 +251,20 @@ namespace NetSerial.Managers
             }
             else
             {
-                // First throws if the saved pair number is no longer in the com0com list.
-                pp = SetupCFacade.GetCrossoverPortPairs().First(p => p.PairNumber == t.PairNum);
+                // A tunnel whose saved pair is no longer in the com0com list, e.g. after RemoveAll,
+                // is dropped from the list and the file, as a deleted one is.
+                pp = SetupCFacade.GetCrossoverPortPairs().FirstOrDefault(p => p.PairNumber == t.PairNum);
+                if (pp == null)
+                {
+                    Application.Current.Dispatcher.BeginInvoke(new Action(() =>
+                    {
+                        tunnels.Remove(t);
+                        NotifyPropertyChanged("tunnels");
+                        spinner = Visibility.Hidden;
+                        WriteList();
+                    }), DispatcherPriority.Send);
+                    return;
+                }
             }
 
             // Safe Section------ Create Pair END
@@ -305,7 +332,6 @@ namespace NetSerial.Managers
                     if (sock.Connected == false)
                     {
 
-                        sock = new Socket(addr.AddressFamily, SocketType.Stream, ProtocolType.Tcp);
                         sock.Blocking = true;
                         sock.ReceiveBufferSize = 640000;
                         sock.ReceiveTimeout = 40000;
