@@ -487,7 +487,7 @@ namespace NetSerial.Managers
 
         public ObservableCollection<Tunnel> ReadList()
         {
-            ObservableCollection<Tunnel> config = null; ;
+            ObservableCollection<Tunnel> config = null;
             string fileConfig = basePathConfig + @"\config.nssl";
 
             // A missing file gives an empty list. JSON that fails to parse also gives an empty
@@ -495,9 +495,9 @@ namespace NetSerial.Managers
             if (!File.Exists(fileConfig))
             { return new ObservableCollection<Tunnel>(); }
 
-            using (StreamReader sw = new StreamReader(File.Open(fileConfig, FileMode.Open, FileAccess.Read)))
+            using (StreamReader sr = new StreamReader(File.Open(fileConfig, FileMode.Open, FileAccess.Read)))
             {
-                string json = sw.ReadToEnd();
+                string json = sr.ReadToEnd();
 
                 try
                 {
@@ -509,7 +509,7 @@ namespace NetSerial.Managers
                 }
                 finally
                 {
-                    sw.Close();
+                    sr.Close();
                 }
             }
 
